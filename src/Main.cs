@@ -11,15 +11,15 @@ using OnePF;
 using UnityEngine;
 using UnityEngine.UI;
 using com.beltelor.LORVARELGame.Config;
-using com.beltelor.LORVARELLib.Components;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Logger;
-using com.beltelor.LORVARELLib.Reactive;
-using com.beltelor.LORVARELLib.Threads;
+using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Logger;
+using com.beltelor.TLPLib.Reactive;
+using com.beltelor.TLPLib.Threads;
 using com.beltelor.LORVARELGame;
-using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.TLPLib.Extensions;
 
 namespace Assets.Code {
 public class Main : MonoBehaviour {

@@ -1,6 +1,6 @@
-using com.beltelor.TLPGame;
+using com.beltelor.LORVARELGame;
 using UnityEngine;
-using com.beltelor.TLPGame.Offerwalls;
+using com.beltelor.LORVARELGame.Offerwalls;
 using com.beltelor.TLPLib.Components;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Logger;
@@ -19,7 +19,7 @@ namespace Assets.Code {
         Option<TLPOfferwall> offerwallOpt = F.none<TLPOfferwall>();
 
         void Start() {
-            TLPGame.instance.offerwall.onSuccess(ow =>
+            LORVARELGame.instance.offerwall.onSuccess(ow =>
                 button.onClick.subscribe(_ => {
                     // Clicks while the offerwall is not ready are dropped, because the image is
                     // shown only when the offerwall reports it is ready.
@@ -28,7 +28,7 @@ namespace Assets.Code {
                     ow.show();
                 }));
 
-            TLPGame.instance.offerwall.onSuccess(ow => offerwallOpt = F.some(ow));
+            LORVARELGame.instance.offerwall.onSuccess(ow => offerwallOpt = F.some(ow));
         }
 
         void Update() {

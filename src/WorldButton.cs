@@ -1,12 +1,11 @@
-using System;
 using Assets.Code.Models;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 

@@ -1,12 +1,12 @@
 using Assets.Code.Utils;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Logger;
 using DG.Tweening;
 using UnityEngine;
-using Val = com.beltelor.LORVARELLib.Data.PrefValue.Val<float>;
+using Val = com.beltelor.TLPLib.Data.PrefValue.Val<float>;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.Extensions;
 
@@ -34,7 +34,7 @@ namespace Assets.Code.Screens {
         private float beginTime;
         private float rateUsDelay;
         private string rateUrl = null;
-        private com.beltelor.LORVARELLib.Data.PrefValue.Val<bool> completed;
+        private com.beltelor.TLPLib.Data.PrefValue.Val<bool> completed;
         private ABTestWithGA rateUsDelayAB;
 
         const string triggerTalk = "talk";

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Code.Models;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using com.beltelor.TLPGame;
+using com.beltelor.LORVARELGame;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
@@ -23,7 +23,7 @@ namespace Assets.Code.Screens {
             // Starts on the loading screen; Awake in ScreensBinding must have run first, as it
             // fills allScreens and hides every screen.
             active = new RxRef<Screen>(binding.loading);
-            TLPGame.instance.analytics.AppView(active.value.analyticsScreenName);
+            LORVARELGame.instance.analytics.AppView(active.value.analyticsScreenName);
             active.value.gameObject.SetActive(true);
 
             binding.backButton.onClick.subscribe(_ => {
@@ -69,7 +69,7 @@ namespace Assets.Code.Screens {
             active.value.disable();
 
             active.value = newScreen;
-            TLPGame.instance.analytics.AppView(newScreen.analyticsScreenName);
+            LORVARELGame.instance.analytics.AppView(newScreen.analyticsScreenName);
             newScreen.gameObject.SetActive(true);
             refresh();
         }

@@ -1,5 +1,5 @@
 using System;
-using com.beltelor.TLPGame;
+using com.beltelor.LORVARELGame;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Logger;

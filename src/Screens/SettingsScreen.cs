@@ -1,4 +1,4 @@
-using com.beltelor.LORVARELLib.Components;
+using com.beltelor.TLPLib.Components;
 using UnityEngine;
 using UnityEngine.UI;
 

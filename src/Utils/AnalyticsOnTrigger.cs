@@ -1,4 +1,4 @@
-using com.beltelor.TLPGame;
+using com.beltelor.LORVARELGame;
 using UnityEngine;
 
 namespace Assets.Code.Utils {
@@ -18,7 +18,7 @@ namespace Assets.Code.Utils {
       // Only layers 8 and 9 log, and each logged event starts the cooldown.
       if(collision.gameObject.layer == 9 || collision.gameObject.layer == 8) { //Hard coded value because don't know how to get layer number properly
         lastTrigger = Time.time;
-        TLPGame.instance.analytics.Event("Custom trigger", action, label);
+        LORVARELGame.instance.analytics.Event("Custom trigger", action, label);
       }
     }
   }

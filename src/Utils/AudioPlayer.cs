@@ -1,5 +1,5 @@
 using Smooth.Pools;
-using com.tinylabproductions.TLPLib.Extensions;
+using com.beltelor.TLPLib.Extensions;
 using Object = UnityEngine.Object;
 
 namespace Assets.Code.Utils

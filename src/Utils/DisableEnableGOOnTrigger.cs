@@ -1,5 +1,5 @@
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Logger;
+using com.beltelor.TLPLib.Logger;
 
 namespace Assets.Code.Utils
 {

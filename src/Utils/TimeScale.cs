@@ -1,5 +1,5 @@
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Concurrent;
 
 namespace Assets.Code.Utils {
 public class TimeScale : MonoBehaviour {
