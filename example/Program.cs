@@ -21,6 +21,7 @@ namespace Example {
       host.start(i >= 0 && i + 1 < args.Length ? args[i + 1] : null);
       string line;
       while ((line = Console.ReadLine()) != null) host.run(line);
+      System.Threading.Tasks.Task.WaitAll(WWW.requests.ToArray(), 5000);
     }
 
     public void start(string level = null) {
@@ -87,8 +88,12 @@ namespace Example {
     /// <summary>The car (or a body on the given layer) enters the trigger object NAME.</summary>
     static void trigger(string arg) {
       var words = arg.Split(' ');
-      int layer = -1;
-      var name = words.Length > 1 && int.TryParse(words.Last(), out layer) ? string.Join(" ", words.SkipLast(1)) : arg;
+      var name = arg;
+      var layer = -1;
+      if (find(arg) == null && words.Length > 1 && int.TryParse(words.Last(), out var l)) {
+        name = string.Join(" ", words.SkipLast(1));
+        layer = l;
+      }
       var target = find(name);
       if (target == null) { Console.WriteLine("no active trigger: " + name); return; }
       var collider = layer < 0 ? find("Car(Clone)")?.GetComponent<Collider2D>()
@@ -112,15 +117,16 @@ namespace Example {
       foreach (var t in live.Select(g => g.GetComponent<Text>()).Where(t => t != null && t.text != "")) {
         s.AppendLine("  text " + t.name + ": " + t.text.Replace("\n", " / "));
       }
-      string label(GameObject g) => live.Count(x => x.name == g.name) == 1 || g.transform.parent == null ? g.name : label(g.transform.parent.gameObject);
-      s.AppendLine("  click: " + string.Join(", ", live.Where(g => g.GetComponent<IPointerClickHandler>() != null).Select(label)));
+      string label(GameObject g) => find(g.name) == g || g.transform.parent == null ? g.name : label(g.transform.parent.gameObject);
+      string caption(GameObject g) => g.GetComponentInChildren<Text>() is Text t && t.text != "" ? label(g) + " (" + t.text + ")" : label(g);
+      s.AppendLine("  click: " + string.Join(", ", live.Where(g => g.GetComponent<IPointerClickHandler>() != null).Select(caption)));
       var holds = live.Where(g => g.GetComponent<IPointerDownHandler>() != null).Select(g => g.name).ToList();
       if (holds.Count > 0) s.AppendLine("  hold: " + string.Join(", ", holds));
       var inputs = live.Where(g => g.GetComponent<InputField>() != null).Select(g => g.name).ToList();
       if (inputs.Count > 0) s.AppendLine("  type: " + string.Join(", ", inputs));
       if (Time.timeScale != 1) s.AppendLine("  time scale: " + Time.timeScale);
       var level = Engine.objects.FirstOrDefault(g => g.GetComponent<Assets.Code.Level>() != null);
-      if (level != null) {
+      if (level != null && (screen is PlayScreen || screen is LevelFinishedScreen)) {
         foreach (var t in level.transform.GetComponentsInChildren<Transform>(true).Skip(1)) {
           var g = t.gameObject;
           var state = (g.activeSelf ? "" : " inactive")

@@ -50,10 +50,15 @@ namespace Example {
       go(name, parent, typeof(Image), typeof(UIClickForwarder)).GetComponent<UIClickForwarder>();
     static Sprite sprite(string name) => new Sprite { name = name };
     static AudioClip clip(string name, float length) => new AudioClip { name = name, length = length };
-    static GameObject prefab(string name, Transform parent) {
-      var g = go(name, parent);
-      g.SetActive(false);
-      return g;
+    /// <summary>Prefabs are kept under an inactive holder: they never run, and their copies do.</summary>
+    static Transform prefabs;
+    static GameObject prefab(string name) {
+      if (prefabs == null) {
+        prefabs = new GameObject("Prefabs").transform;
+        prefabs.gameObject.SetActive(false);
+        UnityEngine.Object.DontDestroyOnLoad(prefabs);
+      }
+      return go(name, prefabs);
     }
     static Rigidbody2D body(GameObject g, int layer = 0) {
       g.layer = layer;
@@ -73,20 +78,18 @@ namespace Example {
       start.startImage = start.start.GetComponent<Image>();
 
       var carSelect = go("Car select", canvas);
-      var carButton = button("car button", carSelect.transform);
-      carButton.gameObject.SetActive(false);
+      var carButton = button("car button", prefab("car buttons").transform);
       add<CarSelectScreen>(carSelect, "buttonPrefab", carButton, "container", go("cars", carSelect.transform).transform);
 
       var levelSelect = go("Level select", canvas);
-      var levelButton = button("level button", levelSelect.transform);
-      levelButton.gameObject.SetActive(false);
+      var levelButton = button("level button", prefab("level buttons").transform);
       text("label", levelButton.transform);
       go("lock", levelButton.transform, typeof(Image));
       go("completed", levelButton.transform, typeof(Image));
       add<LevelSelectScreen>(levelSelect, "buttonPrefab", levelButton, "container", go("levels", levelSelect.transform).transform);
 
       var worldSelect = go("World select", canvas);
-      add<WorldSelectScreen>(worldSelect, "buttonPrefab", worldButton(worldSelect.transform),
+      add<WorldSelectScreen>(worldSelect, "buttonPrefab", worldButton(),
         "container", go("worlds", worldSelect.transform).transform, "buyAll", button("buy all", worldSelect.transform));
 
       var unlock = go("World unlock", canvas).transform;
@@ -139,7 +142,7 @@ namespace Example {
       var menuBackground = go("Menu background", t);
 
       var foreground = go("Foreground", t).GetComponent<RectTransform>();
-      var dialogPrefab = prefab("Dialog", t);
+      var dialogPrefab = prefab("Dialog");
       var d = dialogPrefab.transform;
       var input = go("input", d, typeof(InputField));
       var dialog = add<Dialog>(dialogPrefab, "text", text("text", d), "button1", button("button 1", d).gameObject,
@@ -151,7 +154,7 @@ namespace Example {
       var worlds = go("Worlds", t);
       var data = add<DataForGameType>(worlds, "worlds", worldNames.Select((n, i) => world(n, i, worlds.transform)).ToArray());
 
-      var car = prefab("Car", t);
+      var car = prefab("Car");
       var wheels = new[] { "front wheel", "back wheel" }.Select(n => add<Rigidbody2D>(go(n, car.transform))).ToArray();
       var carPhysics = add<BaseCar>(car, "body", body(car), "wheels", wheels);
 
@@ -176,19 +179,19 @@ namespace Example {
         "backgroundAudio", add<AudioSource>(go("Background music", t), "clip", clip("music", 90), "loop", true),
         "noAds", noAdsButton, "settings", settingsButton, "offerwall", offerwall.GetComponent<OfferwallButton>(),
         "menuTerrain", add<Ferr2DT_PathTerrain>(go("Menu terrain", t)),
-        "splashGO", particles("Splash", t), "mudSplashGo", particles("Mud splash", t), "smokeGo", particles("Smoke", t),
+        "splashGO", particles("Splash"), "mudSplashGo", particles("Mud splash"), "smokeGo", particles("Smoke"),
         "dialogGO", dialog, "rateUs", rateUs, "canvasForeground", foreground, "gameData", data);
       root.SetActive(true);
     }
 
-    static GameObject particles(string name, Transform parent) {
-      var p = prefab(name, parent);
+    static GameObject particles(string name) {
+      var p = prefab(name);
       add<ParticleSystem>(p);
       return p;
     }
 
-    static WorldButton worldButton(Transform parent) {
-      var b = prefab("World button", parent).transform;
+    static WorldButton worldButton() {
+      var b = prefab("World button").transform;
       var inner = go("inner", b);
       var timer = go("timer", inner.transform);
       var effects = go("effects", inner.transform);
@@ -209,7 +212,7 @@ namespace Example {
       var w = go(name, parent);
       var colors = new[] { new Color(0.4f, 0.8f, 0.2f), new Color(0.9f, 0.7f, 0.3f), new Color(0.6f, 0.8f, 1f), new Color(0.1f, 0.4f, 0.9f) };
       var cars = new[] { "Red car", "Blue car" }.Select(n => {
-        var c = prefab(n, w.transform);
+        var c = prefab(n);
         var look = add<CarSprites>(c, "body", add<SpriteRenderer>(c, "sprite", sprite(n)));
         look.wheels = new[] { go("wheel 1", c.transform).transform, go("wheel 2", c.transform).transform };
         return look;
@@ -253,7 +256,7 @@ namespace Example {
       add<TimeScale>(slow, "duration", 2f, "timeScale", 0.5f);
       slow.SetActive(false);
       var crate = at("crate", 50);
-      add(crate, "Assets.Code.Utils.SpawnOnDestroy", "prefab", prefab("broken crate", t));
+      add(crate, "Assets.Code.Utils.SpawnOnDestroy", "prefab", prefab("broken crate"));
       add<TextureOffsetAnimation>(at("river", 80, typeof(SpriteRenderer)), "endValue", new Vector2(1, 0), "duration", 4f);
 
       var plank = at("plank", 90);

@@ -13,7 +13,7 @@ namespace Assets.Code.Screens {
   public class PlayScreen : Screen, IPointerDownHandler, IPointerUpHandler {
     public static PlayScreen instance;
 
-    public new Camera camera;
+    public Camera camera;
     public Audio coinAudio;
     public AudioWithFade forceAudio;
     public float forceAudioSeconds = 1;
@@ -49,7 +49,6 @@ namespace Assets.Code.Screens {
       this.car = Instantiate(car);
       this.car.transform.SetParent(level.transform, false);
       this.car.transform.position = new Vector3(level.start.position.x, level.start.position.y, world.carZ);
-      this.car.body.position = this.car.transform.position;
       look = Instantiate(carSprites);
       look.transform.SetParent(this.car.transform, false);
       look.gameObject.SetActive(true);

@@ -60,12 +60,14 @@ namespace com.beltelor.LORVARELGame {
     }
   }
 
-  /// <summary>The rewarded ad: always ready, and reports the ad watched once shown.</summary>
+  /// <summary>The rewarded ad: always ready, and reports the ad watched once shown, a frame later.</summary>
   public class IncentivizedAdShower {
     public bool ready => true;
     public Future<bool> show() {
       Console.WriteLine("[ads] rewarded ad shown and watched");
-      return Future.successful(true);
+      var watched = new Future<bool>();
+      ASync.WithDelay(0, () => watched.complete(true));
+      return watched;
     }
   }
 

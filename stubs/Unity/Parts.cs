@@ -8,7 +8,11 @@ namespace UnityEngine {
   public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
 
   public class Rigidbody2D : Component {
-    public Vector2 position, velocity;
+    public Vector2 velocity;
+    public Vector2 position {
+      get => transform.position;
+      set => transform.position = new Vector3(value.x, value.y, transform.position.z);
+    }
     public float rotation, angularVelocity, mass = 1;
     public RigidbodyInterpolation2D interpolation;
     public void MovePosition(Vector2 p) => position = p;
@@ -91,7 +95,10 @@ namespace UnityEngine {
       isPlaying = true;
       Console.WriteLine($"[audio] {name} plays {(clip == null ? "nothing" : clip.name)} at volume {volume:0.##}");
     }
-    public void Stop() => isPlaying = false;
+    public void Stop() {
+      if (isPlaying) Console.WriteLine($"[audio] {name} stops");
+      isPlaying = false;
+    }
   }
 
   public class Animator : Behaviour {

@@ -175,11 +175,12 @@ namespace UnityEngine {
   /// <summary>Posts the form with HttpClient; the request runs in the background.</summary>
   public class WWW {
     static readonly HttpClient client = new HttpClient();
-    public System.Threading.Tasks.Task<HttpResponseMessage> request;
+    /// <summary>Every request made, with its answer printed; the host waits for them before it ends.</summary>
+    public static readonly List<System.Threading.Tasks.Task> requests = new List<System.Threading.Tasks.Task>();
     public WWW(string url, WWWForm form) {
       Console.WriteLine("[WWW] POST " + url);
-      request = client.PostAsync(url, new FormUrlEncodedContent(form.fields));
-      request.ContinueWith(t => Console.WriteLine("[WWW] " + url + ": " + (t.IsFaulted ? t.Exception.InnerException.Message : "" + (int) t.Result.StatusCode)));
+      requests.Add(client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ContinueWith(t =>
+        Console.WriteLine("[WWW] " + url + ": " + (t.IsFaulted ? t.Exception.InnerException.Message : "" + (int) t.Result.StatusCode))));
     }
   }
 }
