@@ -117,8 +117,8 @@ namespace Example {
       foreach (var t in live.Select(g => g.GetComponent<Text>()).Where(t => t != null && t.text != "")) {
         s.AppendLine("  text " + t.name + ": " + t.text.Replace("\n", " / "));
       }
-      string label(GameObject g) => find(g.name) == g || g.transform.parent == null ? g.name : label(g.transform.parent.gameObject);
-      string caption(GameObject g) => g.GetComponentInChildren<Text>() is Text t && t.text != "" ? label(g) + " (" + t.text + ")" : label(g);
+      string label(GameObject g) => live.Count(x => x.name == g.name) == 1 || g.transform.parent == null ? g.name : label(g.transform.parent.gameObject);
+      string caption(GameObject g) => g.GetComponentInChildren<Text>() is Text t && t.text != "" && t.text != label(g) ? label(g) + " (" + t.text + ")" : label(g);
       s.AppendLine("  click: " + string.Join(", ", live.Where(g => g.GetComponent<IPointerClickHandler>() != null).Select(caption)));
       var holds = live.Where(g => g.GetComponent<IPointerDownHandler>() != null).Select(g => g.name).ToList();
       if (holds.Count > 0) s.AppendLine("  hold: " + string.Join(", ", holds));

@@ -152,7 +152,7 @@ namespace Example {
       dialog.button2Label = text("label", dialog.button2.transform);
 
       var worlds = go("Worlds", t);
-      var data = add<DataForGameType>(worlds, "worlds", worldNames.Select((n, i) => world(n, i, worlds.transform)).ToArray());
+      var data = add<DataForGameType>(worlds, "worlds", worldNames.Select(world).ToArray());
 
       var car = prefab("Car");
       var wheels = new[] { "front wheel", "back wheel" }.Select(n => add<Rigidbody2D>(go(n, car.transform))).ToArray();
@@ -208,8 +208,8 @@ namespace Example {
         "carMaterial", new Material { name = "car stencil" }, "carAnimationDuration", 3f, "carAnimationDelay", 2f);
     }
 
-    static WorldBinding world(string name, int index, Transform parent) {
-      var w = go(name, parent);
+    static WorldBinding world(string name, int index) {
+      var w = prefab(name);
       var colors = new[] { new Color(0.4f, 0.8f, 0.2f), new Color(0.9f, 0.7f, 0.3f), new Color(0.6f, 0.8f, 1f), new Color(0.1f, 0.4f, 0.9f) };
       var cars = new[] { "Red car", "Blue car" }.Select(n => {
         var c = prefab(n);

@@ -19,8 +19,15 @@ namespace Tests {
     public readonly string prefs;
     readonly StringWriter output = new StringWriter();
     readonly Host host = new Host();
+    public readonly string started;
 
-    public Game(string level = null, string prefs = null, Action beforeStart = null) {
+    static readonly string shippedConfig = Path.Combine(AppContext.BaseDirectory, "config.json");
+    static readonly string noDailyConfig = Path.GetTempFileName();
+
+    /// <summary>The daily world is left out unless asked for, so that no test depends on the date.</summary>
+    public Game(string level = null, string prefs = null, Action beforeStart = null, bool dailyWorld = false) {
+      File.WriteAllText(noDailyConfig, File.ReadAllText(shippedConfig).Replace("\"day-unlocks\": true", "\"day-unlocks\": false"));
+      LORVARELGame.configFile = dailyWorld ? shippedConfig : noDailyConfig;
       this.prefs = prefs ?? Path.GetTempFileName();
       if (prefs == null) File.Delete(this.prefs);
       PlayerPrefs.file = this.prefs;
@@ -31,12 +38,18 @@ namespace Tests {
       Console.SetOut(output);
       beforeStart?.Invoke();
       host.start(level);
+      started = run();
     }
 
+    int mark;
+
+    /// <summary>Runs the commands and gives back all that was printed since the last run.</summary>
     public string run(params string[] lines) {
-      output.GetStringBuilder().Clear();
       foreach (var line in lines) host.run(line);
-      return output.ToString();
+      var all = output.ToString();
+      var printed = all.Substring(mark);
+      mark = all.Length;
+      return printed;
     }
 
     public string show() => Host.show();

@@ -62,7 +62,7 @@ namespace com.beltelor.LORVARELGame {
 
   /// <summary>The rewarded ad: always ready, and reports the ad watched once shown, a frame later.</summary>
   public class IncentivizedAdShower {
-    public bool ready => true;
+    public bool ready = true;
     public Future<bool> show() {
       Console.WriteLine("[ads] rewarded ad shown and watched");
       var watched = new Future<bool>();
