@@ -133,6 +133,8 @@ namespace Example {
             + string.Concat(g.GetComponents<Behaviour>().Where(b => !b.enabled).Select(b => " " + b.GetType().Name + " off"));
           var joints = g.GetComponents<HingeJoint2D>().Length;
           if (joints > 0) state += " " + joints + " joints";
+          var offset = g.GetComponent<Renderer>()?.sharedMaterial?.mainTextureOffset ?? Vector2.zero;
+          if (offset != Vector2.zero) state += " texture offset " + offset;
           var b = g.GetComponent<Rigidbody2D>();
           if (b != null && (b.velocity != Vector2.zero || b.angularVelocity != 0 || b.position != Vector2.zero)) {
             state += $" at {b.position} velocity {b.velocity} spin {b.angularVelocity}";
