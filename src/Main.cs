@@ -203,9 +203,9 @@ public class Main : MonoBehaviour {
 
     screens.start.init(rateUs);
 
-    sc = new ScreenController(screens);
-
     foreach (var screen in screens.allScreens) screen.init(selectedWorld);
+
+    sc = new ScreenController(screens);
 
     screens.worldSelect.init(wModels);
 

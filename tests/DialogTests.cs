@@ -34,6 +34,8 @@ namespace Tests {
       var game = finishAfter(121);
       Assert.True(mascot);
       Assert.Contains("Hi! Tap me!", game.show());
+      game.run("wait 61");
+      Assert.InRange(PlayerPrefs.GetFloat("total-time"), 181, 183);
       game.run("click restart");
       Assert.False(mascot);
     }

@@ -6,6 +6,7 @@ namespace Tests {
     public void startShowsTheStartScreenAfterLoadingWithItsEventsAndMusic() {
       var game = new Game();
       Assert.StartsWith("screen: Start", game.show());
+      Assert.Contains("[analytics] AppView Loading\n", game.started);
       Assert.Contains("[analytics] AppView Start", game.started);
       Assert.Contains("[analytics] Event Platform / ANDROID_ARM", game.started);
       Assert.Contains("[ads] start interstitial shown", game.started);
