@@ -117,8 +117,15 @@ namespace Example {
       foreach (var t in live.Select(g => g.GetComponent<Text>()).Where(t => t != null && t.text != "")) {
         s.AppendLine("  text " + t.name + ": " + t.text.Replace("\n", " / "));
       }
-      string label(GameObject g) => live.Count(x => x.name == g.name) == 1 || g.transform.parent == null ? g.name : label(g.transform.parent.gameObject);
-      string caption(GameObject g) => g.GetComponentInChildren<Text>() is Text t && t.text != "" && t.text != label(g) ? label(g) + " (" + t.text + ")" : label(g);
+      // A clickable is named by itself or its nearest ancestor with a name of its own, and shows the
+      // first text and the lock, play and done marks below that.
+      GameObject named(GameObject g) => live.Count(x => x.name == g.name) == 1 || g.transform.parent == null ? g : named(g.transform.parent.gameObject);
+      string caption(GameObject g) {
+        var n = named(g);
+        var notes = n.GetComponentsInChildren<Text>().Select(t => t.text).Take(1).Where(t => t != "" && t != n.name)
+          .Concat(n.GetComponentsInChildren<Image>().Select(i => i.sprite?.name).Where(x => x == "lock" || x == "play" || x == "done"));
+        return n.name + (notes.Any() ? " (" + string.Join(", ", notes) + ")" : "");
+      }
       s.AppendLine("  click: " + string.Join(", ", live.Where(g => g.GetComponent<IPointerClickHandler>() != null).Select(caption)));
       var holds = live.Where(g => g.GetComponent<IPointerDownHandler>() != null).Select(g => g.name).ToList();
       if (holds.Count > 0) s.AppendLine("  hold: " + string.Join(", ", holds));

@@ -84,8 +84,8 @@ namespace Example {
       var levelSelect = go("Level select", canvas);
       var levelButton = button("level button", prefab("level buttons").transform);
       text("label", levelButton.transform);
-      go("lock", levelButton.transform, typeof(Image));
-      go("completed", levelButton.transform, typeof(Image));
+      add<Image>(go("lock", levelButton.transform), "sprite", sprite("lock"));
+      add<Image>(go("completed", levelButton.transform), "sprite", sprite("done"));
       add<LevelSelectScreen>(levelSelect, "buttonPrefab", levelButton, "container", go("levels", levelSelect.transform).transform);
 
       var worldSelect = go("World select", canvas);

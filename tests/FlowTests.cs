@@ -18,7 +18,7 @@ namespace Tests {
       var game = new Game();
       Assert.Contains("[analytics] Event Button / Click / Start", game.run("click start"));
       Assert.StartsWith("screen: World Select", game.show());
-      Assert.Contains("Meadow, Desert, Snow, Ocean", game.show());
+      Assert.Contains("Meadow (play), Desert (lock), Snow (lock), Ocean (lock)", game.show());
       game.run("click Meadow", "key escape");
       Assert.StartsWith("screen: World Select", game.show());
       Assert.Contains("Event Button / Click / Back", game.run("click back"));

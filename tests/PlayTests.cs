@@ -1,6 +1,7 @@
 using System.Linq;
 using Assets.Code;
 using Assets.Code.Models;
+using Example;
 using Xunit;
 
 namespace Tests {
@@ -17,8 +18,8 @@ namespace Tests {
       Assert.Contains("Event Car / Selected / Blue car", game.run("click start", "click Meadow", "click Blue car"));
       var shown = game.show();
       Assert.StartsWith("screen: Level Select", shown);
-      Assert.Contains("level 1 (1), level 2 (2),", shown);
-      Assert.Contains("level 12 (12)", shown);
+      Assert.Contains("level 1 (1), level 2 (2, lock),", shown);
+      Assert.Contains("level 12 (12, lock)", shown);
     }
 
     [Fact]
@@ -40,8 +41,8 @@ namespace Tests {
       Assert.Contains("Level-v2 / Started / Meadow 2", game.run("click next"));
       Assert.Contains("text level: Meadow 2", game.show());
       game.run("key escape");
-      Assert.Contains("Level-v2 / Started / Meadow 2", game.run("click level 2"));
-      Assert.True(new WorldModel(Game.get<Main>().gameData.worlds[0]).isLevelCompleted(1));
+      Assert.Contains("level 1 (1, done), level 2 (2), level 3 (3, lock)", game.show());
+      Assert.Contains("level 1 (1, done), level 2 (2),", new Game(prefs: game.prefs).run("click start", "click Meadow", "click Red car") + Host.show());
     }
 
     [Fact]
