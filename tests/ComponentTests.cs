@@ -81,7 +81,7 @@ namespace Tests {
 
       game.run("wait 1");
       AudioPlayer.play(fade, 1);
-      Assert.Single(Engine.objects.Where(g => g.name == "Audio(Clone)"));
+      Assert.Single(Engine.objects, g => g.name == "Audio(Clone)");
       AudioPlayer.play(fade, 1);
       Assert.Equal(2, Engine.objects.Count(g => g.name == "Audio(Clone)"));
     }

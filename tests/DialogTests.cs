@@ -41,7 +41,7 @@ namespace Tests {
     }
 
     [Fact]
-    public void theFormIsPostedToTheConfiguredAddressAndSentAsAComplaint() {
+    public async Task theFormIsPostedToTheConfiguredAddressAndSentAsAComplaint() {
       var free = new TcpListener(IPAddress.Loopback, 0);
       free.Start();
       var port = ((IPEndPoint) free.LocalEndpoint).Port;
@@ -49,11 +49,7 @@ namespace Tests {
       using var listener = new HttpListener();
       listener.Prefixes.Add($"http://127.0.0.1:{port}/");
       listener.Start();
-      var received = listener.GetContextAsync().ContinueWith(t => {
-        var body = new StreamReader(t.Result.Request.InputStream).ReadToEnd();
-        t.Result.Response.Close();
-        return body;
-      });
+      var request = listener.GetContextAsync();
       var game = withConfig(c => c.Replace("http://127.0.0.1:8765/rate-us", $"http://127.0.0.1:{port}/form"));
       game.run("click rate", "click mascot small");
       Assert.Contains("Do you like playing this game?", game.show());
@@ -61,8 +57,10 @@ namespace Tests {
       Assert.Contains("placeholder: Write here...", game.show());
       var printed = game.run("type input The car is too slow", "click button 1");
       Assert.Contains("Event Complaint / The car is too slow /", printed);
-      Assert.True(received.Wait(5000));
-      Assert.Contains("data=%5BCars+for+kids%5D+The+car+is+too+slow", received.Result);
+      Assert.Same(request, await Task.WhenAny(request, Task.Delay(5000)));
+      var context = await request;
+      Assert.Contains("data=%5BCars+for+kids%5D+The+car+is+too+slow", await new StreamReader(context.Request.InputStream).ReadToEndAsync());
+      context.Response.Close();
       Assert.Contains("Thank you! We read every message.", game.show());
     }
 

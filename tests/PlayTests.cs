@@ -75,7 +75,7 @@ namespace Tests {
       level1.OnPointerClick(null);
       var printed = game.run("wait 0.1");
       Assert.Contains("Load level called in wrong state: LOADING", printed);
-      Assert.Single(printed.Split('\n').Where(l => l.Contains("Started")));
+      Assert.Single(printed.Split('\n'), l => l.Contains("Started"));
       Assert.StartsWith("screen: Play", game.show());
     }
 
