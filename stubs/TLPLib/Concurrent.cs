@@ -12,8 +12,6 @@ namespace com.beltelor.TLPLib.Concurrent {
     Option<A> result;
     readonly List<Action<A>> listeners = new List<Action<A>>();
 
-    public Option<A> value => result;
-
     public void complete(A a) {
       if (result.isSome) return;
       result = F.some(a);

@@ -26,8 +26,6 @@ namespace com.beltelor.TLPLib.Data {
     public static Val<bool> boolean(string key, bool defaultValue) => new Val<bool>(
       key, defaultValue, (k, d) => PlayerPrefs.GetInt(k, d ? 1 : 0) != 0, (k, v) => PlayerPrefs.SetInt(k, v ? 1 : 0)
     );
-    public static Val<int> integer(string key, int defaultValue) =>
-      new Val<int>(key, defaultValue, PlayerPrefs.GetInt, PlayerPrefs.SetInt);
     public static Val<float> flt(string key, float defaultValue) =>
       new Val<float>(key, defaultValue, PlayerPrefs.GetFloat, PlayerPrefs.SetFloat);
     public static Val<string> str(string key, string defaultValue) =>

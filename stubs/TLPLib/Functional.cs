@@ -8,7 +8,6 @@ namespace com.beltelor.TLPLib.Functional {
 
   public struct Unit {
     public static readonly Unit _ = new Unit();
-    public override string ToString() => "()";
   }
 
   public struct None {
@@ -34,7 +33,6 @@ namespace com.beltelor.TLPLib.Functional {
     public void voidFold(Action ifEmpty, Action<A> ifSome) {
       if (isSome) ifSome(value); else ifEmpty();
     }
-    public override string ToString() => isSome ? "Some(" + value + ")" : "None";
   }
 
   public struct Either<A, B> {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
   public enum ForceMode2D { Force, Impulse }
-  public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
+  public enum RigidbodyInterpolation2D { None, Interpolate }
 
   public class Rigidbody2D : Component {
     public Vector2 velocity;
@@ -56,7 +56,6 @@ namespace UnityEngine {
     public Material() { }
     public Material(Material source) { name = source.name; mainTextureOffset = source.mainTextureOffset; }
     public void SetInt(string key, int v) => ints[key] = v;
-    public int GetInt(string key) => ints.TryGetValue(key, out var v) ? v : 0;
   }
 
   public class Renderer : Component {
@@ -80,7 +79,6 @@ namespace UnityEngine {
 
   public class Camera : Behaviour {
     public int cullingMask = -1;
-    public float orthographicSize = 5;
   }
 
   public class AudioClip : Object {

@@ -12,8 +12,6 @@ namespace UnityEngine {
 
     public Transform parent { get => parentT; set => SetParent(value); }
     public Transform root => parentT == null ? this : parentT.root;
-    public int childCount => children.Count;
-    public Transform GetChild(int i) => children[i];
     public Transform Find(string n) => children.Find(c => c.name == n);
 
     public Vector3 position {

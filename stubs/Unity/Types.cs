@@ -20,7 +20,6 @@ namespace UnityEngine {
     public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
     public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
     public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
     public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => a + (b - a) * t;
     public override bool Equals(object o) => o is Vector2 v && v == this;
     public override int GetHashCode() => (x, y).GetHashCode();
@@ -84,16 +83,12 @@ namespace UnityEngine {
   public static class Mathf {
     public static float Min(float a, float b) => Math.Min(a, b);
     public static float Max(float a, float b) => Math.Max(a, b);
-    public static float Abs(float a) => Math.Abs(a);
     public static float Pow(float a, float p) => MathF.Pow(a, p);
-    public static float Clamp(float v, float min, float max) => Math.Clamp(v, min, max);
     public static float Clamp01(float v) => Math.Clamp(v, 0f, 1f);
-    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     public static float MoveTowards(float a, float b, float step) => Math.Abs(b - a) <= step ? b : a + Math.Sign(b - a) * step;
     // Unity rounds halves to the even number, as .NET does by default.
     public static int RoundToInt(float f) => (int) Math.Round(f);
     public static int CeilToInt(float f) => (int) Math.Ceiling(f);
-    public static int FloorToInt(float f) => (int) Math.Floor(f);
   }
 
   public static class Time {
@@ -105,17 +100,13 @@ namespace UnityEngine {
     public static System.Random generator = new System.Random();
     public static float value => (float) generator.NextDouble();
     public static int Range(int min, int max) => generator.Next(min, max);
-    public static float Range(float min, float max) => min + value * (max - min);
   }
 
   public static class Debug {
-    public static void Log(object o) => Console.WriteLine(o);
-    public static void LogWarning(object o) => Console.WriteLine("Warning: " + o);
-    public static void LogError(object o) => Console.WriteLine("Error: " + o);
     public static void LogException(Exception e) => Console.WriteLine("Exception: " + e);
   }
 
-  public enum KeyCode { None, Escape, Space }
+  public enum KeyCode { None, Escape }
 
   public static class Input {
     internal static HashSet<KeyCode> down = new HashSet<KeyCode>();
@@ -157,14 +148,12 @@ namespace UnityEngine {
     }
     static string get(string key) => all().TryGetValue(key, out var v) ? v : null;
 
-    public static bool HasKey(string key) => get(key) != null;
     public static int GetInt(string key, int d = 0) => get(key) is string s ? int.Parse(s) : d;
     public static float GetFloat(string key, float d = 0) => get(key) is string s ? float.Parse(s, System.Globalization.CultureInfo.InvariantCulture) : d;
     public static string GetString(string key, string d = "") => get(key) ?? d;
     public static void SetInt(string key, int v) => set(key, v.ToString());
     public static void SetFloat(string key, float v) => set(key, v.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
     public static void SetString(string key, string v) => set(key, v);
-    public static void Save() { }
   }
 
   public class WWWForm {
