@@ -143,9 +143,7 @@ namespace Example {
           var offset = g.GetComponent<Renderer>()?.sharedMaterial?.mainTextureOffset ?? Vector2.zero;
           if (offset != Vector2.zero) state += " texture offset " + offset;
           var b = g.GetComponent<Rigidbody2D>();
-          if (b != null && (b.velocity != Vector2.zero || b.angularVelocity != 0 || b.position != Vector2.zero)) {
-            state += $" at {b.position} velocity {b.velocity} spin {b.angularVelocity}";
-          }
+          if (b != null) state += $" at {b.position} turned {b.rotation:0.#} velocity {b.velocity} spin {b.angularVelocity}";
           if (state != "") s.AppendLine("  level " + g.name + ":" + state);
         }
       }
