@@ -32,12 +32,12 @@ namespace Example {
     static T fill<T>(T target, params object[] fields) {
       for (var i = 0; i < fields.Length; i += 2) {
         var name = (string) fields[i];
-        FieldInfo(target.GetType(), name).SetValue(target, fields[i + 1]);
+        findField(target.GetType(), name).SetValue(target, fields[i + 1]);
       }
       return target;
     }
 
-    static System.Reflection.FieldInfo FieldInfo(Type t, string name) {
+    static System.Reflection.FieldInfo findField(Type t, string name) {
       for (; t != null; t = t.BaseType) {
         var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
         if (f != null) return f;

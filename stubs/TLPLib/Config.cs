@@ -1,6 +1,5 @@
 // Replacement for the base library's config reader (com.beltelor.TLPLib.Configuration): reads
 // values from JSON by dotted paths such as "game.dialog-ab.corner".
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -32,9 +31,7 @@ namespace com.beltelor.TLPLib.Configuration {
     public Option<IList<string>> optStringList(string path) =>
       find(path, JsonValueKind.Array).map(e => (IList<string>) e.EnumerateArray().Select(x => x.GetString()).ToList());
 
-    public string getString(string path) =>
-      optString(path).isSome ? optString(path).get : throw new KeyNotFoundException("No string at " + path);
-    public Config getSubConfig(string path) =>
-      new Config(find(path, JsonValueKind.Object).isSome ? find(path, JsonValueKind.Object).get : throw new KeyNotFoundException("No config at " + path));
+    public string getString(string path) => optString(path).get;
+    public Config getSubConfig(string path) => new Config(find(path, JsonValueKind.Object).get);
   }
 }
