@@ -153,10 +153,10 @@ namespace Assets.Code
         public void tick()
         {
             if (world == null) return;
-            if (world.isUnlocked) return;
-            // When a timed unlock starts or ends, the whole button is rebuilt, and this also
-            // resets the car animation.
-            if (activeTimer != world.isUnlockedTimed)
+            if (world.isUnlocked && !activeTimer) return;
+            // When a timed unlock starts or ends, or the world is unlocked for good during one,
+            // the whole button is rebuilt, and this also resets the car animation.
+            if (activeTimer != (world.isUnlockedTimed && !world.isUnlocked))
             {
                 setWorld(world);
             }

@@ -40,6 +40,8 @@ namespace Tests {
 
       game.run("trigger finish", "click restart");
       Assert.Contains(Engine.objects, g => g.name == "broken crate(Clone)");
+      game.run("trigger slow motion switch", "trigger finish", "click restart", "trigger slow motion switch", "wait 6");
+      Assert.Equal(1, Time.timeScale);
     }
 
     [Fact]

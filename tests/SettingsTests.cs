@@ -14,6 +14,7 @@ namespace Tests {
       Assert.Contains("text sounds label: Sounds OFF", shown);
       Assert.DoesNotContain("redeem", shown);
       Assert.DoesNotContain("restore", shown);
+      Assert.DoesNotContain("plays whoosh", game.run("key escape", "click start", "click Meadow", "click Red car", "click level 1", "trigger jump pad"));
 
       var again = new Game(prefs: game.prefs);
       Assert.DoesNotContain("Background music plays", again.started);

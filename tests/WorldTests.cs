@@ -45,6 +45,16 @@ namespace Tests {
     }
 
     [Fact]
+    public void aWorldBoughtDuringItsTimedUnlockDropsTheCountdown() {
+      var game = new Game(beforeStart: () => TLPIAB.init("test key"));
+      game.run("click start", "click Desert", "click watch ad", "key escape");
+      Assert.NotNull(countdown(game.show()));
+      TLPIAB.markOwned("world_desert");
+      game.run("wait 1");
+      Assert.Null(countdown(game.show()));
+    }
+
+    [Fact]
     public void aLockedWorldWithNoWayToOpenItSaysThereIsNoConnection() {
       var game = new Game();
       LORVARELGame.instance.incentivizedAdShower.ready = false;

@@ -38,7 +38,6 @@ namespace Assets.Code.Utils
         
         public void playAudio(Audio audio)
         {
-            // Only this overload checks the sound setting.
             if (!Settings.soundsEnabled.value) return;
             if(audio.clip != null)
                 pool.Borrow().play(audio); 
@@ -46,6 +45,7 @@ namespace Assets.Code.Utils
 
         public void playAudio(AudioWithFade audio, float duration)
         {
+            if (!Settings.soundsEnabled.value) return;
             if(audio.clip != null)
                 pool.Borrow().play(audio, duration);
         }

@@ -8,12 +8,21 @@ namespace Assets.Code.Utils
 		public Vector2 endValue;
 		public float duration;
 
+		Material mat;
+		Tweener tween;
+
 		internal void Awake()
 		{
-			var mat = GetComponent<Renderer>().material;
-			DOTween.To(() => mat.mainTextureOffset, v => mat.mainTextureOffset = v, endValue, duration)
+			mat = GetComponent<Renderer>().material;
+			tween = DOTween.To(() => mat.mainTextureOffset, v => mat.mainTextureOffset = v, endValue, duration)
 				.SetEase(Ease.Linear)
 				.SetLoops(-1);
+		}
+
+		internal void OnDestroy()
+		{
+			tween.Kill();
+			Destroy(mat);
 		}
 	}
 }

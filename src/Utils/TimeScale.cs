@@ -7,10 +7,10 @@ public class TimeScale : MonoBehaviour {
   public float timeScale = 0.3f;
 
   void OnEnable() {
-    var prevScale = Time.timeScale;
-    // Scales the current value, e.g. 1 × 0.3 = 0.3; prevScale restores it.
+    // Scales the current value, e.g. 1 × 0.3 = 0.3; dividing takes back only this factor, so
+    // overlapping slowdowns end at the normal scale.
     Time.timeScale *= timeScale;
-    ASync.WithDelay(duration * timeScale, () => Time.timeScale = prevScale);
+    ASync.WithDelay(duration * timeScale, () => Time.timeScale /= timeScale);
   }
 }
 }

@@ -117,6 +117,7 @@ namespace DG.Tweening {
       t.goTo(to);
       t.playing |= andPlay;
     }
+    public static void Kill(this Tween t) => t.killed = true;
     public static void Rewind(this Tween t, bool includeDelay = true) {
       if (t.started) t.goTo(0);
       t.playing = false;
