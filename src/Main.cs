@@ -431,7 +431,7 @@ public class Main : MonoBehaviour {
       else {
         buttonEvent("Next level");
         // Past level 12 there is no next level, so the player returns to the previous screen.
-        if(selectedLevel >= 12) {
+        if(selectedLevel >= WorldModel.levels) {
           sc.back();
           return;
         }

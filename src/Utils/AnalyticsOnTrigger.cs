@@ -16,7 +16,7 @@ namespace Assets.Code.Utils {
       // cooldown.
       if(Time.time - lastTrigger < cooldown) return;
       // Only layers 8 and 9 log, and each logged event starts the cooldown.
-      if(collision.gameObject.layer == 9 || collision.gameObject.layer == 8) { //Hard coded value because don't know how to get layer number properly
+      if(collision.gameObject.layer == (int)Layer.Boat || collision.gameObject.layer == (int)Layer.Ball) {
         lastTrigger = Time.time;
         LORVARELGame.instance.analytics.Event("Custom trigger", action, label);
       }

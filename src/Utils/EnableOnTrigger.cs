@@ -20,7 +20,7 @@ namespace Assets.Code.Utils {
 
     void OnTriggerEnter2D(Collider2D collision) {
       if (Time.time - lastTrigger < cooldown) return;
-      if (collision.gameObject.layer == 9 || collision.gameObject.layer == 8) { //Hard coded value because don't know how to get layer number properly
+      if (collision.gameObject.layer == (int)Layer.Boat || collision.gameObject.layer == (int)Layer.Ball) {
         lastTrigger = Time.time;
         // Enables every MonoBehaviour on the assigned behaviour's object, including the assigned
         // one itself.

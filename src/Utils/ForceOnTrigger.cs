@@ -15,11 +15,11 @@ namespace Assets.Code.Utils {
 
     void OnTriggerEnter2D(Collider2D collision) {
       if(Time.time - lastTrigger < cooldown) return;
-      var isCarBody = collision.gameObject.layer == 9;
+      var isCarBody = collision.gameObject.layer == (int)Layer.Boat;
       // With onlyCarBody set, only layer 9 passes; otherwise any collider passes.
-      if(!onlyCarBody || isCarBody){ //Hard coded value because don't know how to get layer number properly
+      if(!onlyCarBody || isCarBody){
         // Layer 8 reports to the play screen only when onlyCarBody is false.
-        if (isCarBody || collision.gameObject.layer == 8) PlayScreen.instance.gotForce();
+        if (isCarBody || collision.gameObject.layer == (int)Layer.Ball) PlayScreen.instance.gotForce();
         lastTrigger = Time.time;
         // The cooldown is already consumed here even when there is no body to push.
         if(!collision.attachedRigidbody) return;

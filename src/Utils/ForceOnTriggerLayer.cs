@@ -18,7 +18,7 @@ namespace Assets.Code.Utils {
       var gameLayer = collision.gameObject.layer;
       // Tests whether the collider's layer bit is set in the mask, so layer 9 needs bit 512.
       if ((1 << gameLayer & layerMask) != 0) {
-        if (gameLayer == 9 || gameLayer == 8) PlayScreen.instance.gotForce();
+        if (gameLayer == (int)Layer.Boat || gameLayer == (int)Layer.Ball) PlayScreen.instance.gotForce();
         lastTrigger = Time.time;
         // A matching collider without an attached rigidbody throws here.
         collision.attachedRigidbody.AddForce(force, ForceMode2D.Impulse);

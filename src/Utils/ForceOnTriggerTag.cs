@@ -18,7 +18,7 @@ namespace Assets.Code.Utils {
       var gameLayer = collision.gameObject.layer;
       // An empty or undefined tag makes CompareTag fail, so the tag field must name a defined tag.
       if (collision.CompareTag(tag)) {
-        if (gameLayer == 9 || gameLayer == 8) PlayScreen.instance.gotForce();
+        if (gameLayer == (int)Layer.Boat || gameLayer == (int)Layer.Ball) PlayScreen.instance.gotForce();
         lastTrigger = Time.time;
         // Requires an attached rigidbody on any collider carrying the tag.
         collision.attachedRigidbody.AddForce(force, ForceMode2D.Impulse);

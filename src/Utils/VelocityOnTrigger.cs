@@ -14,10 +14,10 @@ namespace Assets.Code.Utils {
 
     void OnTriggerEnter2D(Collider2D collision) {
       if (Time.time - lastTrigger < cooldown) return;
-      var isCarBody = collision.gameObject.layer == 9;
+      var isCarBody = collision.gameObject.layer == (int)Layer.Boat;
       // Layer 8 passes only when onlyCarBody is false.
-      if (!onlyCarBody || isCarBody) { //Hard coded value because don't know how to get layer number properly
-        if (isCarBody || collision.gameObject.layer == 8) PlayScreen.instance.gotForce();
+      if (!onlyCarBody || isCarBody) {
+        if (isCarBody || collision.gameObject.layer == (int)Layer.Ball) PlayScreen.instance.gotForce();
         
         lastTrigger = Time.time;
         // Replaces the body's velocity instead of adding to it, so the incoming speed is
