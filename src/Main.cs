@@ -179,7 +179,7 @@ public class Main : MonoBehaviour {
   void Start() {
     var gameData = getGameData();
     var worlds = gameData.worlds;
-    var singleLevelPack = worlds.Length == 1 ? true : false;
+    var singleLevelPack = worlds.Length == 1;
 
     wModels = worlds.Select(w => new WorldModel(w)).ToArray();
     // The first world is always playable without any purchase.
@@ -228,7 +228,7 @@ public class Main : MonoBehaviour {
     CarSprites selectedCar = null;
     screens.carSelect.carClick.subscribe(car => {
       LORVARELGame.instance.analytics.Event(
-        category: "Car", action: "Selected", label: ((UnityEngine.Object) car).name
+        category: "Car", action: "Selected", label: car.name
       );
       selectedCar = car;
       sc.changeScreen(screens.levelSelect);
@@ -402,7 +402,7 @@ public class Main : MonoBehaviour {
 
       // A timed unlock can run out during play. In that case the player goes back to the unlock
       // screen instead of seeing the results.
-      if ((!selectedWorld.value.isUnlocked && !selectedWorld.value.isUnlockedTimed)) {
+      if (!selectedWorld.value.isUnlocked && !selectedWorld.value.isUnlockedTimed) {
         levelEvent("Time Over");
         sc.backTo(screens.worldSelect);
         sc.changeScreen(screens.worldUnlock);

@@ -33,7 +33,7 @@ namespace Assets.Code.Screens {
             sounds.onClick.subscribe(_ => Settings.soundsEnabled.value = !Settings.soundsEnabled.value);
             music.onClick.subscribe(_ => Settings.musicEnabled.value = !Settings.musicEnabled.value);
 
-            ((Component) restorePurchases).gameObject.SetActive(false);
+            restorePurchases.gameObject.SetActive(false);
             redeemCodeLine.gameObject.SetActive(false);
 
         }
